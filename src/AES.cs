@@ -9,8 +9,8 @@ namespace DorsaLin
     {
 
 
-        static string aes_key = "AES_KEY_PLACEHOLDER";
-        static string aes_iv = "AES_IV_PLACEHOLDER";
+        static string aes_key = "Vxzj4c5/5/oR7kGoYcYfJyVLN5LlJGEWdaJ5OMnax1Y=";
+        static string aes_iv = "pMzv8EJ5VknDHMKl0PkB3g==";
 
         public static string EncryptAES(string plainText)
         {
